@@ -47,9 +47,9 @@ namespace Italian
                 if (node != null)
                 {
                     scheda.Values["description"] = new string[]{ node.InnerText.Trim() };
-                    // The poster is set only if none exists yet, but the description and name are
-                    // always overwritten by the matching site.
-                    if (scheda.Image.Address == null)
+                    // The poster is set only if none exists yet and the page has one, but the
+                    // description and name are always overwritten by the matching site.
+                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='filmScheda_sx']//a//img") != null)
                     {
                         scheda.Image.SetImage(htmlDoc.DocumentNode.SelectSingleNode("//div[@id='filmScheda_sx']//a//img").Attributes["src"].Value);
                     }
@@ -75,7 +75,7 @@ namespace Italian
                 if (node != null)
                 {
                     scheda.Values["description"] = new string[] { node.InnerText.Trim() };
-                    if (scheda.Image.Address == null)
+                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='SchedaFilm']//div[@class='loc']//img") != null)
                     {
                         scheda.Image.SetImage("http://www.filmscoop.it" + htmlDoc.DocumentNode.SelectSingleNode("//div[@id='SchedaFilm']//div[@class='loc']//img").Attributes["src"].Value);
                     }
@@ -102,7 +102,7 @@ namespace Italian
                 if (node != null)
                 {
                     scheda.Values["description"] = new string[]{ node.InnerText.Trim() };
-                    if (scheda.Image.Address == null)
+                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='schedaFilm']//a//img") != null)
                     {
                         scheda.Image.SetImage(htmlDoc.DocumentNode.SelectSingleNode("//div[@id='schedaFilm']//a//img").Attributes["src"].Value);
                     }
@@ -125,7 +125,7 @@ namespace Italian
                 if (node != null)
                 {
                     scheda.Values["description"] = new string[]{ node.InnerText.Trim() };
-                    if (scheda.Image.Address == null)
+                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='recensione']//tr//td//img") != null)
                     {
                         scheda.Image.SetImage(htmlDoc.DocumentNode.SelectSingleNode("//div[@id='recensione']//tr//td//img").Attributes["src"].Value);
                     }

@@ -62,6 +62,19 @@ namespace Tests
             Assert.Equal(poster, scheda.Image.Address);
         }
 
+        [Theory]
+        [InlineData("Nuovo Cinema Paradiso", "Tornatore", "1988", "Un regista")]
+        [InlineData("La vita è bella", "Benigni", "1997", "Un padre")]
+        [InlineData("Il sorpasso", "Risi", "1962", "Un fanfarone")]
+        [InlineData("La dolce vita", "Fellini", "1960", "Un giornalista")]
+        public void AFilmPageWithoutAPosterStillGivesThePlot(string title, string director, string year, string plot)
+        {
+            var scheda = Film(title, director, year);
+            Assert.True(plugin.GetDescription(ref scheda));
+            Assert.StartsWith(plot, scheda.Values["description"][0]);
+            Assert.Null(scheda.Image.Address);
+        }
+
         [Fact]
         public void AFilmPageWithoutAPlotPassesToTheNextSite()
         {

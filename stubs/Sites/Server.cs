@@ -15,24 +15,24 @@ namespace Sites
     {
         // For each site: the search parameters for title, director, first and last year; a search hit;
         // a film page; its plot. {0} is the film's line in the catalogue, {1} to {6} its columns after
-        // the site, with the plot in its element or empty.
+        // the site, with the plot in its element and the poster in an img, or empty where there is none.
         static readonly Dictionary<string, string[]> Shapes = new Dictionary<string, string[]>
         {
             ["www.filmtv.it"] = new[] { "titolo", "regia", "anno_da", "anno_a",
                 "<div id='results'><div class='box'><div class='thumb'><a href='/film/{0}/'>{2}</a></div></div></div>",
-                "<h1 itemprop='name'>{2} ({4})</h1>{5}<div id='filmScheda_sx'><a><img src='{6}'></a></div>",
+                "<h1 itemprop='name'>{2} ({4})</h1>{5}<div id='filmScheda_sx'><a>{6}</a></div>",
                 "<p class='trama'>{0}</p>" },
             ["www.filmscoop.it"] = new[] { "to", "r", "an", "an",
                 "<div id='Recensioni'><table><tr><td><a class='nodecoration' href='/film/{0}/'>{2}</a></td></tr></table></div>",
-                "<h1 class='TitoloFilmUpper'><a>{2}</a></h1><div id='SchedaFilm'><h2>Trama</h2>{5}<div class='loc'><img src='{6}'></div></div>",
+                "<h1 class='TitoloFilmUpper'><a>{2}</a></h1><div id='SchedaFilm'><h2>Trama</h2>{5}<div class='loc'>{6}</div></div>",
                 "<p>{0}</p>" },
             ["www.comingsoon.it"] = new[] { "titoloFilm", "regiaFilm", "anno", "anno",
                 "<div id='BoxFilm'><div class='Text'><a href='film/{0}/'>{2}</a></div></div>",
-                "<h1 class='titoloFilm fs26'>{2}</h1><div id='schedaFilm'><a><img src='{6}'></a><div class='vociFilm isHide'></div><div>{5}</div></div>",
+                "<h1 class='titoloFilm fs26'>{2}</h1><div id='schedaFilm'><a>{6}</a><div class='vociFilm isHide'></div><div>{5}</div></div>",
                 "<p>{0}</p>" },
             ["www.mymovies.it"] = new[] { "titolo_orig", "regista", "anno_prod", "anno_prod",
                 "<div class='linkblu'><a href='http://www.mymovies.it/film/recensione.asp?id={0}'>{2}</a></div>",
-                "<div class='struttura'><h1>{2}</h1></div><div id='recensione'><table><tr><td><img src='{6}'>{5}</td></tr></table></div>",
+                "<div class='struttura'><h1>{2}</h1></div><div id='recensione'><table><tr><td>{6}{5}</td></tr></table></div>",
                 "<p>{0}</p>" },
         };
 
@@ -82,7 +82,8 @@ namespace Sites
         {
             var film = films[line].Select(value => value.Replace("&", "&amp;").Replace("<", "&lt;")).ToArray();
             var plot = film[5] != "" ? string.Format(shape[6], film[5]) : "";
-            return string.Format(template, line, film[1], film[2], film[3], film[4], plot, film[6]);
+            var poster = film[6] != "" ? "<img src='" + film[6] + "'>" : "";
+            return string.Format(template, line, film[1], film[2], film[3], film[4], plot, poster);
         }
 
         // A year bound is read by its leading digits, so "2000?" is 2000; none leaves it open.
