@@ -49,9 +49,10 @@ namespace Italian
                     scheda.Values["description"] = new string[]{ node.InnerText.Trim() };
                     // The poster is set only if none exists yet and the page has one, but the
                     // description and name are always overwritten by the matching site.
-                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='filmScheda_sx']//a//img") != null)
+                    node = htmlDoc.DocumentNode.SelectSingleNode("//div[@id='filmScheda_sx']//a//img");
+                    if (scheda.Image.Address == null && node != null)
                     {
-                        scheda.Image.SetImage(htmlDoc.DocumentNode.SelectSingleNode("//div[@id='filmScheda_sx']//a//img").Attributes["src"].Value);
+                        scheda.Image.SetImage(node.Attributes["src"].Value);
                     }
                     scheda.Name = htmlDoc.DocumentNode.SelectSingleNode("//h1[@itemprop='name']").InnerText;
                     // The lazy pattern drops every parenthesised part, so "Titolo (2001)" becomes
@@ -75,9 +76,10 @@ namespace Italian
                 if (node != null)
                 {
                     scheda.Values["description"] = new string[] { node.InnerText.Trim() };
-                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='SchedaFilm']//div[@class='loc']//img") != null)
+                    node = htmlDoc.DocumentNode.SelectSingleNode("//div[@id='SchedaFilm']//div[@class='loc']//img");
+                    if (scheda.Image.Address == null && node != null)
                     {
-                        scheda.Image.SetImage("http://www.filmscoop.it" + htmlDoc.DocumentNode.SelectSingleNode("//div[@id='SchedaFilm']//div[@class='loc']//img").Attributes["src"].Value);
+                        scheda.Image.SetImage("http://www.filmscoop.it" + node.Attributes["src"].Value);
                     }
                     scheda.Name = htmlDoc.DocumentNode.SelectSingleNode("//h1[@class='TitoloFilmUpper']//a").InnerText;
                     scheda.Name = HttpUtility.HtmlDecode(Regex.Replace(scheda.Name, @"\((.*?)\)", "").Trim());
@@ -102,9 +104,10 @@ namespace Italian
                 if (node != null)
                 {
                     scheda.Values["description"] = new string[]{ node.InnerText.Trim() };
-                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='schedaFilm']//a//img") != null)
+                    node = htmlDoc.DocumentNode.SelectSingleNode("//div[@id='schedaFilm']//a//img");
+                    if (scheda.Image.Address == null && node != null)
                     {
-                        scheda.Image.SetImage(htmlDoc.DocumentNode.SelectSingleNode("//div[@id='schedaFilm']//a//img").Attributes["src"].Value);
+                        scheda.Image.SetImage(node.Attributes["src"].Value);
                     }
                     scheda.Name = htmlDoc.DocumentNode.SelectSingleNode("//h1[@class='titoloFilm fs26']").InnerText;
                     scheda.Name = HttpUtility.HtmlDecode(Regex.Replace(scheda.Name, @"\((.*?)\)", "").Trim());
@@ -125,9 +128,10 @@ namespace Italian
                 if (node != null)
                 {
                     scheda.Values["description"] = new string[]{ node.InnerText.Trim() };
-                    if (scheda.Image.Address == null && htmlDoc.DocumentNode.SelectSingleNode("//div[@id='recensione']//tr//td//img") != null)
+                    node = htmlDoc.DocumentNode.SelectSingleNode("//div[@id='recensione']//tr//td//img");
+                    if (scheda.Image.Address == null && node != null)
                     {
-                        scheda.Image.SetImage(htmlDoc.DocumentNode.SelectSingleNode("//div[@id='recensione']//tr//td//img").Attributes["src"].Value);
+                        scheda.Image.SetImage(node.Attributes["src"].Value);
                     }
                     scheda.Name = htmlDoc.DocumentNode.SelectSingleNode("//div[@class='struttura']//h1").InnerText;
                     scheda.Name = HttpUtility.HtmlDecode(Regex.Replace(scheda.Name, @"\((.*?)\)", "").Trim());
