@@ -90,7 +90,7 @@ namespace Italian
                 }
             }
 
-        	url = "http://www.comingsoon.it/Film/Database/?titoloFilm=" + name + "&anno=" + year + "&regiaFilm=" + director;
+            url = "http://www.comingsoon.it/Film/Database/?titoloFilm=" + name + "&anno=" + year + "&regiaFilm=" + director;
             htmlDoc = Parser.LoadHtml(url, Encoding.Default);
 
             node = htmlDoc.DocumentNode.SelectSingleNode("//div[@id='BoxFilm']//div[@class='Text']//a");
