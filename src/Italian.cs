@@ -8,7 +8,8 @@ using HtmlAgilityPack;
 namespace Italian
 {
     /// <summary>
-    /// Also supplies the Italian labels for the list table and the film detail page.
+    /// Looks a film up on four Italian film sites, and supplies the Italian labels for the list
+    /// table and the film detail page.
     /// </summary>
     public class Italian : IPlugin
     {
